@@ -130,15 +130,18 @@ namespace Siemens.SAF.Libraries.Infrastructure.BTrace
 
         /// <summary>
         /// Registers a label only once per assembly; a later call with another limit is ignored.
-        /// The dictionary is not locked, so concurrent callers may race.
+        /// The dictionary is locked, as the trace methods read it from other threads.
         /// </summary>
         public static void CreateAssemblyBTraceLabel(SLBTraceLimitEnum defaultLimit)
         {
             string assemblyName = GetNameOfCallingAssembly();
 
-            if(false == _assemblyBTraceLabelDict.ContainsKey(assemblyName))
+            lock(_assemblyBTraceLabelDictLocker)
             {
-                _assemblyBTraceLabelDict.Add(assemblyName, new SLBTraceLabelHandler(assemblyName, defaultLimit));
+                if(false == _assemblyBTraceLabelDict.ContainsKey(assemblyName))
+                {
+                    _assemblyBTraceLabelDict.Add(assemblyName, new SLBTraceLabelHandler(assemblyName, defaultLimit));
+                }
             }
         }
 
@@ -147,9 +150,12 @@ namespace Siemens.SAF.Libraries.Infrastructure.BTrace
             string assemblyName   = GetNameOfCallingAssembly();
             SLBTraceLabelHandler label      = null; 
 
-            if(false == _assemblyBTraceLabelDict.TryGetValue(assemblyName, out label))
+            lock(_assemblyBTraceLabelDictLocker)
             {
-                label = _defaultBTraceLabel;
+                if(false == _assemblyBTraceLabelDict.TryGetValue(assemblyName, out label))
+                {
+                    label = _defaultBTraceLabel;
+                }
             }
             
             return label;
@@ -183,6 +189,7 @@ namespace Siemens.SAF.Libraries.Infrastructure.BTrace
 
         private static SLBTraceLabelHandler _defaultBTraceLabel;
         private static Dictionary<string, SLBTraceLabelHandler> _assemblyBTraceLabelDict;
+        private static readonly object _assemblyBTraceLabelDictLocker = new object();
 
         private static string _strNameOfThisTracingClass;
         private static string _strNameOfThisAssembly;
