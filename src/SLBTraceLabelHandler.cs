@@ -17,14 +17,17 @@ namespace Siemens.SAF.Libraries.Infrastructure.BTrace
 
       public SLBTraceLabelHandler(string name, SLBTraceLimitEnum limit)
       {
-         // Lazy creation without a lock; two labels built at the same time could each create the
-         // caches.
-         if (FileCache == null)
-           { 
-               FileCache = new SortedDictionary<string,int>();
-               MsgCache = new SortedDictionary<int, int>();
-               
-           }
+         // Lazy creation under the file cache lock, which the trace methods take before they read
+         // either cache.
+         lock(_fileCacheLocker)
+         {
+            if (FileCache == null)
+              { 
+                  FileCache = new SortedDictionary<string,int>();
+                  MsgCache = new SortedDictionary<int, int>();
+                  
+              }
+         }
 
          LabelID = SLBTraceNativeMethods.BTraceScript_RegLabel(SLUniCodeToAsciiConverter.Char(name), (int)limit);
       }
