@@ -131,27 +131,27 @@ namespace Siemens.SAF.Libraries.Infrastructure.BTrace
                 if (args[i] is Int32)
                 {
                     val32[0] = (Int32)args[i];
-                    Marshal.Copy(val32, 0, (IntPtr)(ptrArgs + (Offset*4)), 1);  // 1(32-Bit)-Argument wird ohne Casting in den String verarbeitet
+                    Marshal.Copy(val32, 0, ptrArgs + (Offset*4), 1);  // 1(32-Bit)-Argument wird ohne Casting in den String verarbeitet
                     Offset += 1;
                 }
                 else if (args[i] is Int64)
                 {
                     val64[0] = (Int64)args[i];
-                    Marshal.Copy(val64, 0, (IntPtr)(ptrArgs+(Offset*4)), 1);       // 1(64-Bit)-Argument wird ohne Casting in den String verarbeitet
+                    Marshal.Copy(val64, 0, ptrArgs+(Offset*4), 1);       // 1(64-Bit)-Argument wird ohne Casting in den String verarbeitet
                     Offset += 2;                                                   // es wird ein Paremeter in 64 Bit an den BTRACE weitergegeben, 
                                                                                    // deshalb muss der Zeiger um 2 32-Bit-Bereiche verschoben werden
                 }
                 else if (args[i] is double)
                 {
                     valDouble[0] = (Double)args[i];     // Cast fuer double
-                    Marshal.Copy(valDouble, 0, (IntPtr)(ptrArgs + (Offset * 4)), 1);
+                    Marshal.Copy(valDouble, 0, ptrArgs + (Offset * 4), 1);
                     Offset += 2;
                 }
                 else if (args[i] is float)
                 {
                     // A float is widened to double and takes two slots like a double.
                     valDouble[0] = (float)args[i];     // Cast fuer double
-                    Marshal.Copy(valDouble, 0, (IntPtr)(ptrArgs + (Offset * 4)), 1);
+                    Marshal.Copy(valDouble, 0, ptrArgs + (Offset * 4), 1);
                     Offset += 2;
                 }
             }
