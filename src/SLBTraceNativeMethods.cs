@@ -18,10 +18,10 @@ namespace Siemens.SAF.Libraries.Infrastructure.BTrace
       public static extern int BTraceScript_RegLabel(byte[] name, Int32 limit);
 
       [DllImport(SLBTraceDefinitions.BTraceDllName, CallingConvention = CallingConvention.Cdecl)]
-      public static extern int BTraceScript_RegMsg(Int32 file_so, Int32 line, Int32 label_id, Int32 level, byte[] fmt);
+      public static extern int BTraceScript_RegMsg(Int32 file_id, Int32 line, Int32 label_id, Int32 level, byte[] fmt);
         
       [DllImport(SLBTraceDefinitions.BTraceDllName, CallingConvention = CallingConvention.Cdecl)]
-      public static extern int BTraceScript_RegTextMsg(Int32 file_so, Int32 line, Int32 label_id, Int32 level);
+      public static extern int BTraceScript_RegTextMsg(Int32 file_id, Int32 line, Int32 label_id, Int32 level);
 
       [DllImport(SLBTraceDefinitions.BTraceDllName, CallingConvention = CallingConvention.Cdecl)]
       public static extern void BTraceScript_Trace(Int32 msg_id, Int32 cnt, IntPtr args);
